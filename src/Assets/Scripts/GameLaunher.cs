@@ -11,8 +11,10 @@ using UnityEngine.UI;
 
 public class GameLaunher : MonoBehaviour
 {
+    [SerializeField]
     private string onlineGameFilePath = "https://launcher.example/Build.zip";
 
+    [SerializeField]
     private string onlineVersionFilePath = "https://launcher.example/Version.txt";
 
     [SerializeField]
