@@ -101,6 +101,8 @@ public class GameLaunherTests : IDisposable
 
     private bool PlayShows() => SpinWait.SpinUntil(() => play.gameObject.activeSelf, 10000);
 
+    private bool MessageStartsWith(string start) => SpinWait.SpinUntil(() => message.text.StartsWith(start), 10000);
+
     [Fact]
     public void WithoutLocalVersionDownloadsInstallsAndPlays()
     {
@@ -157,12 +159,23 @@ public class GameLaunherTests : IDisposable
     }
 
     [Fact]
-    public void BrokenZipShowsTheErrorAndHidesPlay()
+    public void FailuresShowTheErrorHidePlayAndKeepTheGame()
     {
         File.WriteAllText("server/Build.zip", "no zip");
         StartLauncher();
-        Assert.True(SpinWait.SpinUntil(() => message.text.StartsWith("Error finishing download"), 10000));
+        Assert.True(MessageStartsWith("Error finishing download"));
         Assert.False(play.gameObject.activeSelf);
+
+        File.Delete("server/Version.txt");
+        StartLauncher();
+        Assert.True(MessageStartsWith("Error checking"));
+
+        File.WriteAllText("server/Version.txt", "1.1");
+        File.Delete("server/Build.zip");
+        Directory.CreateDirectory("Build");
+        StartLauncher();
+        Assert.True(MessageStartsWith("Error finishing download"));
+        Assert.True(Directory.Exists("Build"));
     }
 
     private class RecordedText : TextMeshProUGUI

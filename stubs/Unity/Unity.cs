@@ -9,26 +9,20 @@ namespace UnityEngine
     {
     }
 
-    public class Object
-    {
-    }
-
-    public class GameObject : Object
+    public class GameObject
     {
         public bool activeSelf { get; private set; } = true;
 
         public void SetActive(bool value) => activeSelf = value;
     }
 
-    public class Component : Object
+    public class Component
     {
         public GameObject gameObject { get; } = new GameObject();
 
-        // The host calls Awake and Start with it.
         public void SendMessage(string methodName)
         {
-            GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                ?.Invoke(this, null);
+            GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(this, null);
         }
     }
 
@@ -69,7 +63,7 @@ namespace UnityEngine
 
         public static bool runInBackground { get; set; }
 
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+        public static ThreadPriority backgroundLoadingPriority { get; set; }
 
         // The stand-in runs on Linux; a test sets Android.
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
@@ -91,13 +85,12 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        BelowNormal = 1,
         High = 4
     }
 
     public static class Screen
     {
-        public static int sleepTimeout { get; set; } = -2; // SleepTimeout.SystemSetting
+        public static int sleepTimeout { get; set; }
     }
 
     public static class SleepTimeout
@@ -142,9 +135,7 @@ namespace UnityEngine.UI
 
 namespace TMPro
 {
-    using UnityEngine;
-
-    public class TextMeshProUGUI : MonoBehaviour
+    public class TextMeshProUGUI
     {
         public virtual string text { get; set; } = "";
 

@@ -76,18 +76,18 @@ public class GameLaunher : MonoBehaviour
     {
         messageText.text = "Checking for update";
 
-        using (webClient = new WebClient())
+        try
         {
-            onlineVersion = new Version(webClient.DownloadString(onlineVersionFilePath));
-        }
-
-        if (File.Exists(versionFile))
-        {
-            Version localVersion = new Version(File.ReadAllText(versionFile));
-            versionText.text = localVersion.ToString();
-
-            try
+            using (webClient = new WebClient())
             {
+                onlineVersion = new Version(webClient.DownloadString(onlineVersionFilePath));
+            }
+
+            if (File.Exists(versionFile))
+            {
+                Version localVersion = new Version(File.ReadAllText(versionFile));
+                versionText.text = localVersion.ToString();
+
                 if (onlineVersion.IsDifferentThan(localVersion))
                 {
                     messageText.text = "Game Updating...";
@@ -106,16 +106,16 @@ public class GameLaunher : MonoBehaviour
                     downloadButton.gameObject.SetActive(true);
                 }
             }
-            catch (Exception ex)
+            else
             {
-                Status = LauncherStatus.failed;
-                messageText.text = string.Format("Error checking for game updates: {0}", ex);
+                messageText.text = "Game Downloading...";
+                InstallGameFiles();
             }
         }
-        else
+        catch (Exception ex)
         {
-            messageText.text = "Game Downloading...";
-            InstallGameFiles();
+            Status = LauncherStatus.failed;
+            messageText.text = string.Format("Error checking for game updates: {0}", ex);
         }
     }
 
@@ -149,6 +149,11 @@ public class GameLaunher : MonoBehaviour
     {
         try
         {
+            if (e.Error != null)
+            {
+                throw e.Error;
+            }
+
             if (Directory.Exists(gamePath))
             {
                 Directory.Delete(gamePath, true);
