@@ -191,7 +191,7 @@ public class GameLaunher : MonoBehaviour
     /// <param name="totalMb">Total data</param>
     private void SetDownloadSizeDetails(long downloadMb, long totalMb)
     {
-        downloadDataText.SetText("{0}/{1} Mb", (float)downloadMb, (float)totalMb);
+        downloadDataText.SetText("{0}/{1} Mb", downloadMb, totalMb);
     }
 
     /// <summary>
