@@ -132,7 +132,7 @@ public class GameLaunher : MonoBehaviour
                 webClient.DownloadFileCompleted +=
                     new AsyncCompletedEventHandler(DownloadGameCompletedCallback);
                 webClient.DownloadProgressChanged +=
-                    new DownloadProgressChangedEventHandler(DownloadProcessChangedCallback);
+                    new DownloadProgressChangedEventHandler(DownloadProgressChangedCallback);
                 webClient.DownloadFileAsync(new Uri(onlineGameFilePath), gameZip, onlineVersion);
             }
         }
@@ -204,7 +204,7 @@ public class GameLaunher : MonoBehaviour
     }
 
     // Tracks the download progress and updates the progress UI.
-    void DownloadProcessChangedCallback(object sender, DownloadProgressChangedEventArgs e)
+    void DownloadProgressChangedCallback(object sender, DownloadProgressChangedEventArgs e)
     {
         SliderValue(e.ProgressPercentage);
         SetProgressBarText(progressBar.value);

@@ -7,12 +7,12 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     [SerializeField]
     int frameRate = 30;
-    static bool flag;
+    static bool applied;
     private void Awake()
     {
-        if (!flag)
+        if (!applied)
         {
-            flag = true;
+            applied = true;
             ApplicationSettings();
         }
     }
@@ -36,5 +36,5 @@ public class GameManager : Singleton<GameManager>
 
     private void SetRunInBackground() => Application.runInBackground = true;
 
-    private void SetBackGroundThreadPriority(ThreadPriority thread) => Application.backgroundLoadingPriority = thread;
+    private void SetBackGroundThreadPriority(ThreadPriority priority) => Application.backgroundLoadingPriority = priority;
 }
